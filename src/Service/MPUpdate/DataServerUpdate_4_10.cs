@@ -1,0 +1,13 @@
+using QuaneRen.MP2003.Globals;
+using QuaneRen.Globals;
+
+namespace QuaneRen.MP2003.Update
+{
+	internal class DataServerUpdate_4_10 : ParentUpdate_2
+	{
+		public DataServerUpdate_4_10() :
+			base( "4.10" , SystemType.DataServer )
+		{
+		}
+	}
+}

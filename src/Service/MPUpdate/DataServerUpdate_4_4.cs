@@ -1,0 +1,14 @@
+using QuaneRen.MP2003.Globals;
+using QuaneRen.Globals;
+
+namespace QuaneRen.MP2003.Update
+{
+	internal class DataServerUpdate_4_4 : ParentUpdate_1
+	{
+		public DataServerUpdate_4_4() :
+			base( "4.4" , SystemType.DataServer )
+		{
+			
+		}
+	}
+}

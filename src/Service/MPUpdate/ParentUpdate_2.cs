@@ -1,0 +1,90 @@
+using System;
+using System.Data;
+using QuaneRen.MP2003.DataProviders;
+using QuaneRen.MP2003.Globals;
+using QuaneRen.Globals;
+
+namespace QuaneRen.MP2003.Update
+{
+	internal class ParentUpdate_2
+	{
+		string newVersion;
+		SystemType systemType;
+
+		public ParentUpdate_2( string newVersion , SystemType systemType )
+		{
+			this.newVersion = newVersion;
+			this.systemType = systemType;
+		}
+
+		public void Run( IMPDataBase dataBase )
+		{
+			bool inNewTransaction = false;
+			DataTable table = dataBase.GetDir( SyncConst.SAUserPvg.TableName );
+			try
+			{
+				if ( !dataBase.InTransaction() )
+				{
+					dataBase.BeginTransaction();
+					inNewTransaction = true;
+				}
+
+				foreach ( DataRow row in table.Rows )
+				{
+					int delFlag = Convert.ToInt32( row[ SyncConst.DelFlagField ] );
+					if ( delFlag == 1 ) continue;
+
+					int key = Convert.ToInt32( row[ SyncConst.SAUserPvg.SAUserPvgKey ] );
+					int valOld = Convert.ToInt32( row[ SyncConst.SAUserPvg.SAUserPvgValue ] );
+					if ( !Enum.IsDefined( typeof ( UserPermission.PermissionObject ) , key ) )
+						throw new MPException( "Unknown pvgKey" );
+					UserPermission.PermissionObject keyEnum = ( UserPermission.PermissionObject ) key;
+					row[ SyncConst.SAUserPvg.SAUserPvgValue ] = ConvertSaUserPvgValue( keyEnum , valOld );
+				}
+
+				dataBase.UpdateDir( table );
+
+				if ( inNewTransaction )
+					dataBase.EndTransaction( true );
+			}
+			catch
+			{
+				if ( inNewTransaction )
+					dataBase.EndTransaction( false );
+				throw;
+			}
+		}
+
+		static int ConvertSaUserPvgValue( UserPermission.PermissionObject key , int val )
+		{
+			const int oldCanReprint = 64;
+			const int lowBitsMask = 63;
+			const int newCanPrintCreditCheck = 8;
+			const int newCanPrintCashCheck = 1;
+
+			int l = 0;
+			switch ( key )
+			{
+				case UserPermission.PermissionObject.CanPrintCheck:// была группа "cash check", стала "credit check"
+					if ( ( val & oldCanReprint ) == oldCanReprint )
+					{
+						l = val | newCanPrintCreditCheck;
+						l &= lowBitsMask;
+					}
+					break;
+				case UserPermission.PermissionObject.Print:// была группа "credit check", стала "cash check"
+					if ( ( val & oldCanReprint ) == oldCanReprint )
+					{
+						l = val | newCanPrintCashCheck;
+						l &= lowBitsMask;
+					}
+					break;
+				default:
+					l = val;
+					break;
+			}
+
+			return l;
+		}
+	}
+}
