@@ -1,0 +1,8 @@
+namespace QuaneRen.MP2003.DataProviders
+{
+	public enum DBType
+	{
+		Firebird ,
+		MSSQL
+	}
+}

@@ -1,0 +1,7 @@
+namespace QuaneRen.MP2003.DataProviders
+{
+	public interface ISchemaProvider
+	{
+		string LoadPKName( string tableName );
+	}
+}

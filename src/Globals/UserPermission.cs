@@ -1,0 +1,11 @@
+namespace QuaneRen.MP2003.Globals
+{
+	public class UserPermission
+	{
+		public enum PermissionObject
+		{
+			CanPrintCheck = 1 ,
+			Print = 2
+		}
+	}
+}
