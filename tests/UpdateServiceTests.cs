@@ -80,5 +80,73 @@ namespace QuaneRen.MP2003.Update.Tests
 			e = Assert.Throws<MPException>( () => Run( SystemType.TSServer , 4 , 2 ) );
 			Assert.Equal( "Update Script is missing for «TSServer» database «Firebird» version «4.2»" , e.Message );
 		}
+
+		[Fact]
+		public void CashDesk_4_1_DropsSalesForeignKeyOnce()
+		{
+			const string foreignKeys = "select RDB$CONSTRAINT_NAME from RDB$RELATION_CONSTRAINTS where RDB$RELATION_NAME='SALES' and RDB$CONSTRAINT_TYPE='FOREIGN KEY'";
+			Assert.Single( Select( foreignKeys ) );
+			Run( SystemType.CashDesk , 4 , 1 );
+			Assert.Empty( Select( foreignKeys ) );
+
+			string log = Run( SystemType.CashDesk , 4 , 1 );
+			Assert.Contains( "cannot find foreign key for dcpayments table (for «Firebird»)" , log );
+		}
+
+		[Fact]
+		public void CashDesk_4_3_RebuildsIndexes()
+		{
+			// старого индекса DCARDCODE нет: скрипт пишет об этом в лог и всё равно создаёт новый
+			Execute( "drop index DCARD_DCARDCODE" );
+			string log = Run( SystemType.CashDesk , 4 , 3 );
+
+			Assert.Equal( new[] { "IDX_CASHIER_CASHIERKEY" , "IDX_DCARD_DCARDCODE" } ,
+				Select( "select RDB$INDEX_NAME from RDB$INDICES where RDB$RELATION_NAME in ('CASHIER','DCARD') and RDB$INDEX_NAME not starting with 'RDB$' order by 1" ) );
+			Assert.Contains( "Index `DCARD`.`DCARDCODE` is missing at database `CashDesk` for «Firebird» version «4.3»" , log );
+			Assert.DoesNotContain( "CASHIERKEY" , log );
+		}
+
+		[Fact]
+		public void CashDesk_4_22_SetsCashReqFromActiveProfileAndDropsPK()
+		{
+			Execute( "insert into CASHREQ values ( 1 , 0 , 0 )" , "insert into CASHREQ values ( 2 , 3 , 4 )" ,
+				"insert into LOCALCASHPROFILE values ( 5 , 6 , 0 )" , "insert into LOCALCASHPROFILE values ( 7 , 8 , 1 )" );
+			Run( SystemType.CashDesk , 4 , 22 );
+
+			Assert.Equal( new[] { "1,7,8" , "2,7,8" } , Select( "select ID , SAREAID , SYSTEMID from CASHREQ order by ID" ) );
+			Assert.Empty( Select( "select RDB$CONSTRAINT_NAME from RDB$RELATION_CONSTRAINTS where RDB$RELATION_NAME='CASHREQ' and RDB$CONSTRAINT_TYPE='PRIMARY KEY'" ) );
+
+			// второй раз первичного ключа уже нет: скрипт падает, и изменения CASHREQ откатываются
+			Execute( "update LOCALCASHPROFILE set SAREAID = 9" );
+			Assert.ThrowsAny<Exception>( () => Run( SystemType.CashDesk , 4 , 22 ) );
+			Assert.Equal( new[] { "1,7,8" , "2,7,8" } , Select( "select ID , SAREAID , SYSTEMID from CASHREQ order by ID" ) );
+		}
+
+		[Fact]
+		public void CashDesk_4_22_ClearsCashReqWithoutActiveProfile()
+		{
+			Execute( "insert into CASHREQ values ( 1 , 0 , 0 )" , "insert into LOCALCASHPROFILE values ( 5 , 6 , 0 )" );
+			Run( SystemType.CashDesk , 4 , 22 );
+
+			Assert.Empty( Select( "select ID from CASHREQ" ) );
+		}
+
+		[Fact]
+		public void DataServer_4_10_ConvertsPermissions()
+		{
+			// CanPrintCheck = 1, Print = 2; 64 - старый бит перепечати
+			Execute( "insert into SAUSERPVG values ( 1 , 1 , 68 , 0 )" , "insert into SAUSERPVG values ( 2 , 1 , 4 , 0 )" ,
+				"insert into SAUSERPVG values ( 3 , 2 , 66 , 0 )" , "insert into SAUSERPVG values ( 4 , 2 , 2 , 0 )" ,
+				"insert into SAUSERPVG values ( 5 , 1 , 68 , 1 )" );
+			Run( SystemType.DataServer , 4 , 10 );
+
+			string[] converted = { "1,12" , "2,0" , "3,3" , "4,0" , "5,68" };
+			Assert.Equal( converted , Select( "select ID , PVGVALUE from SAUSERPVG order by ID" ) );
+
+			Execute( "update SAUSERPVG set PVGVALUE = 64" , "insert into SAUSERPVG values ( 6 , 9 , 64 , 0 )" );
+			MPException e = Assert.Throws<MPException>( () => Run( SystemType.DataServer , 4 , 10 ) );
+			Assert.Equal( "Unknown pvgKey" , e.Message );
+			Assert.All( Select( "select PVGVALUE from SAUSERPVG" ) , value => Assert.Equal( "64" , value ) );
+		}
 	}
 }
