@@ -140,7 +140,7 @@ namespace QuaneRen.MP2003.Update.Tests
 				"insert into SAUSERPVG values ( 5 , 1 , 68 , 1 )" );
 			Run( SystemType.DataServer , 4 , 10 );
 
-			string[] converted = { "1,12" , "2,0" , "3,3" , "4,0" , "5,68" };
+			string[] converted = { "1,12" , "2,4" , "3,3" , "4,2" , "5,68" };
 			Assert.Equal( converted , Select( "select ID , PVGVALUE from SAUSERPVG order by ID" ) );
 
 			Execute( "update SAUSERPVG set PVGVALUE = 64" , "insert into SAUSERPVG values ( 6 , 9 , 64 , 0 )" );

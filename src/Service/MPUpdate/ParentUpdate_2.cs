@@ -62,7 +62,7 @@ namespace QuaneRen.MP2003.Update
 			const int newCanPrintCreditCheck = 8;
 			const int newCanPrintCashCheck = 1;
 
-			int l = 0;
+			int l = val;
 			switch ( key )
 			{
 				case UserPermission.PermissionObject.CanPrintCheck:// была группа "cash check", стала "credit check"
