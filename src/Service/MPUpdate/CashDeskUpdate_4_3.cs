@@ -4,7 +4,7 @@ using QuaneRen.Globals;
 
 namespace QuaneRen.MP2003.Update
 {
-	internal class CashDeskUpdate_4_3 : ParentUpdate_1
+	internal class CashDeskUpdate_4_3 : IndexParentUpdate
 	{
 		public CashDeskUpdate_4_3() :
 			base( "4.3" , SystemType.CashDesk )

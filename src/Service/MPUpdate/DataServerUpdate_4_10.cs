@@ -3,7 +3,7 @@ using QuaneRen.Globals;
 
 namespace QuaneRen.MP2003.Update
 {
-	internal class DataServerUpdate_4_10 : ParentUpdate_2
+	internal class DataServerUpdate_4_10 : UserPvgParentUpdate
 	{
 		public DataServerUpdate_4_10() :
 			base( "4.10" , SystemType.DataServer )

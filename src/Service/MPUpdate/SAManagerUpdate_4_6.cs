@@ -3,7 +3,7 @@ using QuaneRen.Globals;
 
 namespace QuaneRen.MP2003.Update
 {
-	internal class SAManagerUpdate_4_6 : ParentUpdate_2
+	internal class SAManagerUpdate_4_6 : UserPvgParentUpdate
 	{
         public SAManagerUpdate_4_6()
             : base("4.6", SystemType.SAManager)

@@ -8,12 +8,12 @@ namespace QuaneRen.MP2003.Update
 	/* Парент калсас для апдейтов типа:
 	 * 1. выполняет дроп двух индексов(в firebird и mssql), 
 	 * 2. создает два новых индекса */
-	internal class ParentUpdate_1
+	internal class IndexParentUpdate
 	{
 		string newVersion;
 		SystemType systemType;
 
-		public ParentUpdate_1( string newVersion , SystemType systemType )
+		public IndexParentUpdate( string newVersion , SystemType systemType )
 		{
 			this.newVersion = newVersion;
 			this.systemType = systemType;

@@ -6,12 +6,12 @@ using QuaneRen.Globals;
 
 namespace QuaneRen.MP2003.Update
 {
-	internal class ParentUpdate_2
+	internal class UserPvgParentUpdate
 	{
 		string newVersion;
 		SystemType systemType;
 
-		public ParentUpdate_2( string newVersion , SystemType systemType )
+		public UserPvgParentUpdate( string newVersion , SystemType systemType )
 		{
 			this.newVersion = newVersion;
 			this.systemType = systemType;
