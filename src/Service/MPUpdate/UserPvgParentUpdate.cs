@@ -62,29 +62,26 @@ namespace QuaneRen.MP2003.Update
 			const int newCanPrintCreditCheck = 8;
 			const int newCanPrintCashCheck = 1;
 
-			int l = val;
+			int valNew = val;
 			switch ( key )
 			{
 				case UserPermission.PermissionObject.CanPrintCheck:// была группа "cash check", стала "credit check"
 					if ( ( val & oldCanReprint ) == oldCanReprint )
 					{
-						l = val | newCanPrintCreditCheck;
-						l &= lowBitsMask;
+						valNew = val | newCanPrintCreditCheck;
+						valNew &= lowBitsMask;
 					}
 					break;
 				case UserPermission.PermissionObject.Print:// была группа "credit check", стала "cash check"
 					if ( ( val & oldCanReprint ) == oldCanReprint )
 					{
-						l = val | newCanPrintCashCheck;
-						l &= lowBitsMask;
+						valNew = val | newCanPrintCashCheck;
+						valNew &= lowBitsMask;
 					}
-					break;
-				default:
-					l = val;
 					break;
 			}
 
-			return l;
+			return valNew;
 		}
 	}
 }
