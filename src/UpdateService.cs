@@ -10,43 +10,35 @@ namespace QuaneRen.MP2003.Update
 		{
 			if ( systemType == SystemType.CashDesk && majorVer == 4 && minorVer == 1 )
 			{
-				CashDeskUpdate_4_1 cashDeskUpdate_4_1 = new CashDeskUpdate_4_1();
-				cashDeskUpdate_4_1.Run( dataBase );
+				new CashDeskUpdate_4_1().Run( dataBase );
 			}
 			else if ( systemType == SystemType.CashDesk && majorVer == 4 && minorVer == 3 )
 			{
-				CashDeskUpdate_4_3 cashDeskUpdate_4_3 = new CashDeskUpdate_4_3();
-				cashDeskUpdate_4_3.Run( dataBase );
+				new CashDeskUpdate_4_3().Run( dataBase );
 			}
 			else if ( systemType == SystemType.CashDesk && majorVer == 4 && minorVer == 22 )
 			{
-				CashDeskUpdate_4_22 cashDeskUpdate_4_22 = new CashDeskUpdate_4_22();
-				cashDeskUpdate_4_22.Run( dataBase );
+				new CashDeskUpdate_4_22().Run( dataBase );
 			}
 			else if ( systemType == SystemType.DataServer && majorVer == 4 && minorVer == 4 )
 			{
-				DataServerUpdate_4_4 dataServerUpdate_4_4 = new DataServerUpdate_4_4();
-				dataServerUpdate_4_4.Run( dataBase );
+				new DataServerUpdate_4_4().Run( dataBase );
 			}
 			else if ( systemType == SystemType.DataServer && majorVer == 4 && minorVer == 10 )
 			{
-				DataServerUpdate_4_10 dataServerUpdate_4_10 = new DataServerUpdate_4_10();
-				dataServerUpdate_4_10.Run( dataBase );
+				new DataServerUpdate_4_10().Run( dataBase );
 			}
 			else if ( systemType == SystemType.SAManager && majorVer == 4 && minorVer == 3 )
 			{
-				SAManagerUpdate_4_3 saManagerUpdate_4_3 = new SAManagerUpdate_4_3();
-				saManagerUpdate_4_3.Run( dataBase );
+				new SAManagerUpdate_4_3().Run( dataBase );
 			}
 			else if ( systemType == SystemType.SAManager && majorVer == 4 && minorVer == 6 )
 			{
-				SAManagerUpdate_4_6 saManagerUpdate_4_6 = new SAManagerUpdate_4_6();
-				saManagerUpdate_4_6.Run( dataBase );
+				new SAManagerUpdate_4_6().Run( dataBase );
 			}
 			else if ( systemType == SystemType.TSServer && dataBase.GetEngineType() == DBType.MSSQL && majorVer == 4 && minorVer == 2 )
 			{
-				TSServerUpdate_4_2 tsServerUpdate_4_2 = new TSServerUpdate_4_2();
-				tsServerUpdate_4_2.Run( dataBase );
+				new TSServerUpdate_4_2().Run( dataBase );
 			}
 			else
 			{

@@ -21,14 +21,12 @@ namespace QuaneRen.MP2003.Update
 
 		static private string GetMSSQLIndexNameQuery()
 		{
-			string query = @"select sysindexes.name from sysindexkeys,sysobjects,syscolumns,sysindexes where sysindexkeys.id=sysobjects.id and sysobjects.name='{0}' and sysobjects.xtype='U' and syscolumns.id=sysobjects.id and syscolumns.name='{1}' and syscolumns.colid=sysindexkeys.colid and sysindexes.id=syscolumns.id and sysindexkeys.indid=sysindexes.indid and sysindexes.indid not in (0, 255) and (INDEXPROPERTY ( sysindexes.id , sysindexes.name , 'IsStatistics' )!= 1 and INDEXPROPERTY( sysindexes.id , sysindexes.name , 'IsHypothetical' )!= 1)";
-			return query;
+			return @"select sysindexes.name from sysindexkeys,sysobjects,syscolumns,sysindexes where sysindexkeys.id=sysobjects.id and sysobjects.name='{0}' and sysobjects.xtype='U' and syscolumns.id=sysobjects.id and syscolumns.name='{1}' and syscolumns.colid=sysindexkeys.colid and sysindexes.id=syscolumns.id and sysindexkeys.indid=sysindexes.indid and sysindexes.indid not in (0, 255) and (INDEXPROPERTY ( sysindexes.id , sysindexes.name , 'IsStatistics' )!= 1 and INDEXPROPERTY( sysindexes.id , sysindexes.name , 'IsHypothetical' )!= 1)";
 		}
 
 		static private string GetFirebirdIndexNameQuery()
 		{
-			string query = @"SELECT RDB$INDICES.RDB$INDEX_NAME FROM RDB$INDICES INNER JOIN RDB$INDEX_SEGMENTS ON RDB$INDICES.RDB$INDEX_NAME = RDB$INDEX_SEGMENTS.RDB$INDEX_NAME WHERE NOT (RDB$INDICES.RDB$INDEX_NAME STARTING WITH 'RDB$') and RDB$INDICES.RDB$RELATION_NAME = '{0}' and RDB$INDEX_SEGMENTS.RDB$FIELD_NAME = '{1}'";
-			return query;
+			return @"SELECT RDB$INDICES.RDB$INDEX_NAME FROM RDB$INDICES INNER JOIN RDB$INDEX_SEGMENTS ON RDB$INDICES.RDB$INDEX_NAME = RDB$INDEX_SEGMENTS.RDB$INDEX_NAME WHERE NOT (RDB$INDICES.RDB$INDEX_NAME STARTING WITH 'RDB$') and RDB$INDICES.RDB$RELATION_NAME = '{0}' and RDB$INDEX_SEGMENTS.RDB$FIELD_NAME = '{1}'";
 		}
 
 		public void Run( IMPDataBase dataBase )
